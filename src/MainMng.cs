@@ -18,11 +18,11 @@ public class MainMng : MonoBehaviour {
 	
 	void Awake () 
 	{
-        // A duplicate destroys its own GameObject but then still runs the rest and takes over
-        // Instance.
+        // A duplicate destroys its own GameObject and leaves the first one as Instance.
         if(Instance != null && Instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 		
 		CurrentLap = 0;		

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.Vehicles.Car;
 public class StartingPoint : MonoBehaviour {
 
     public Transform Veh_Parent;
