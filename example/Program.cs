@@ -25,7 +25,7 @@ public class Race
 		Box(new Vector3(0, -0.5f, 100), new Vector3(20, 1, 200), false);
 		Box(new Vector3(0, 2, 30), new Vector3(20, 6, 1), true).gameObject.AddComponent<Checkpoint>();
 		Box(new Vector3(-6, 2, 60), new Vector3(8, 6, 2), true).gameObject.AddComponent<KillMesh>();
-		AddPortal(new Vector3(0, 2, 150), true, new Vector3(0, 52, 200));
+		AddPortal(new Vector3(0, 2, 150), true, new Vector3(0, 52, 205));
 		Box(new Vector3(0, 49.5f, 250), new Vector3(20, 1, 100), false).gameObject.tag = "Track_Magnet";
 		Checkpoint final = Box(new Vector3(0, 52, 280), new Vector3(20, 6, 1), true).gameObject.AddComponent<Checkpoint>();
 		final.IsInSpace = true;

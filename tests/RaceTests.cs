@@ -93,7 +93,8 @@ public class RaceTests
 		race.Play("u 20");
 		race.Play("- 60");
 		Near(new Vector3(0, race.Body.position.y, 30), race.Body.position);
-		Assert.Equal(0, race.Body.rigidbody.velocity.x + race.Body.rigidbody.velocity.z, 3);
+		Vector3 velocity = race.Body.rigidbody.velocity;
+		Near(Vector3.zero, new Vector3(velocity.x, 0, velocity.z));
 	}
 
 	[Fact]
@@ -101,7 +102,7 @@ public class RaceTests
 	{
 		race.Play("u 194");
 		Assert.True(State.IsInSpace);
-		Near(new Vector3(0, 52, 200), race.Body.position, 0.5f);
+		Near(new Vector3(0, 52, 205), race.Body.position, 0.5f);
 
 		race.Play("u 150");
 		race.Play("- 80");
