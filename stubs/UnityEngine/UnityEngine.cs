@@ -310,15 +310,16 @@ namespace UnityEngine
 	{
 		static readonly Vector3 Gravity = new Vector3(0, -9.81f, 0);
 
-		static IEnumerable<Collider> Colliders() =>
-			GameObject.Scene.ToArray().Select(o => o.GetComponent<Collider>()).Where(c => c != null);
+		// The components of type T on the live objects of the scene.
+		static IEnumerable<T> InScene<T>() where T : Component =>
+			GameObject.Scene.ToArray().Select(o => o.GetComponent<T>()).Where(c => c != null);
 
 		// The nearest box the ray enters within maxDistance; boxes holding the origin are skipped.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
 			direction = Vector3.Normalize(direction);
-			foreach (Collider box in Colliders().Where(c => !c.Holds(origin)))
+			foreach (Collider box in InScene<Collider>().Where(c => !c.Holds(origin)))
 			{
 				float near = 0, far = maxDistance;
 				int face = -1;
@@ -353,13 +354,13 @@ namespace UnityEngine
 		// One physics step: forces and gravity, motion, landing on solid boxes, trigger entries.
 		public static void Simulate(float step)
 		{
-			foreach (Rigidbody body in GameObject.Scene.ToArray().Select(o => o.GetComponent<Rigidbody>()).Where(b => b != null))
+			foreach (Rigidbody body in InScene<Rigidbody>())
 			{
 				body.velocity = body.velocity + (body.Force + (body.useGravity ? Gravity : Vector3.zero)) * step;
 				body.Force = Vector3.zero;
 				body.transform.position = body.transform.position + body.velocity * step;
 				Collider own = body.collider;
-				foreach (Collider box in Colliders().Where(c => c != own))
+				foreach (Collider box in InScene<Collider>().Where(c => c != own))
 				{
 					bool overlaps = own.Overlaps(box);
 					if (!box.isTrigger)
