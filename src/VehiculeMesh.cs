@@ -91,11 +91,11 @@ public class VehiculeMesh : MonoBehaviour {
 		Vector3 TotalSlide = new Vector3(0,0,0);
 		
 		
-		Vector3 UpObject = Vector3.Normalize(transform.forward);
+		Vector3 ForwardObject = Vector3.Normalize(transform.forward);
 		Vector3 RightObject = Vector3.Normalize(transform.right);
 	
 	    float Velocity = target.transform.rigidbody.velocity.magnitude;
-		float Velocity2 = Vector3.Dot(UpObject, target.transform.rigidbody.velocity);
+		float ForwardVelocity = Vector3.Dot(ForwardObject, target.transform.rigidbody.velocity);
 		
 		// Accelerate
 	    if(Forward)
@@ -103,7 +103,7 @@ public class VehiculeMesh : MonoBehaviour {
 			Acceleration = Acceleration + Speed * deltaTime;
 	    }
 		
-		TotalSlide = TotalSlide + UpObject * Acceleration;
+		TotalSlide = TotalSlide + ForwardObject * Acceleration;
 
 	
 		float SlideMultiplier = 0.7f;
@@ -121,14 +121,14 @@ public class VehiculeMesh : MonoBehaviour {
 			Steering = Steering - SlideMultiplier * LengthFinal;
 			
 			// Slide
-			TotalSlide = TotalSlide - RightObject * Mathf.Clamp01(Velocity2 / 10) * SlideForce * deltaTime;
+			TotalSlide = TotalSlide - RightObject * Mathf.Clamp01(ForwardVelocity / 10) * SlideForce * deltaTime;
 	    }
 	    if(Right)
 	    {
 			Steering =  Steering + SlideMultiplier * LengthFinal;
 			
 			// Slide
-			TotalSlide = TotalSlide + RightObject * Mathf.Clamp01(Velocity2 / 10) * SlideForce * deltaTime;
+			TotalSlide = TotalSlide + RightObject * Mathf.Clamp01(ForwardVelocity / 10) * SlideForce * deltaTime;
 	    }
 	
 			
