@@ -88,7 +88,7 @@ public class VehiculeMesh : MonoBehaviour {
 	    bool Right = Input.GetKey (KeyCode.RightArrow);
 				
 		float Acceleration = 0.0f;
-		Vector3 TotalSlide = new Vector3(0,0,0);
+		Vector3 TotalForce = Vector3.zero;
 		
 		
 		Vector3 ForwardObject = Vector3.Normalize(transform.forward);
@@ -103,7 +103,7 @@ public class VehiculeMesh : MonoBehaviour {
 			Acceleration = Acceleration + Speed * deltaTime;
 	    }
 		
-		TotalSlide = TotalSlide + ForwardObject * Acceleration;
+		TotalForce = TotalForce + ForwardObject * Acceleration;
 
 	
 		float SlideMultiplier = 0.7f;
@@ -121,14 +121,14 @@ public class VehiculeMesh : MonoBehaviour {
 			Steering = Steering - SlideMultiplier * LengthFinal;
 			
 			// Slide
-			TotalSlide = TotalSlide - RightObject * Mathf.Clamp01(ForwardVelocity / 10) * SlideForce * deltaTime;
+			TotalForce = TotalForce - RightObject * Mathf.Clamp01(ForwardVelocity / 10) * SlideForce * deltaTime;
 	    }
 	    if(Right)
 	    {
 			Steering =  Steering + SlideMultiplier * LengthFinal;
 			
 			// Slide
-			TotalSlide = TotalSlide + RightObject * Mathf.Clamp01(ForwardVelocity / 10) * SlideForce * deltaTime;
+			TotalForce = TotalForce + RightObject * Mathf.Clamp01(ForwardVelocity / 10) * SlideForce * deltaTime;
 	    }
 	
 			
@@ -205,7 +205,7 @@ public class VehiculeMesh : MonoBehaviour {
 		
 		transform.Rotate(new Vector3(0, Steering, 0));
 		
-		target.transform.rigidbody.AddForce(TotalSlide * GroundRatio);
+		target.transform.rigidbody.AddForce(TotalForce * GroundRatio);
 		
 		if (Backward)
 		{
