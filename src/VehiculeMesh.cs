@@ -60,13 +60,13 @@ public class VehiculeMesh : MonoBehaviour {
 		System.TimeSpan t = System.TimeSpan.FromSeconds(Timer);
 		// Shows minutes, seconds and hundredths, e.g. 75.43 s gives 01:15:43; full hours are
 		// dropped.
-		string answer = string.Format("{0:D2}:{1:D2}:{2:D2}", 
+		string FormattedTime = string.Format("{0:D2}:{1:D2}:{2:D2}", 
         	t.Minutes, 
         	t.Seconds, 
         	t.Milliseconds / 10);
 			
-		TimerText.text = answer;
-		TimerTextShadow.text = answer;
+		TimerText.text = FormattedTime;
+		TimerTextShadow.text = FormattedTime;
 		
 		bool IsPlayerInSpace = MainMng.Instance != null && MainMng.Instance.IsInSpace;
 		// Captured before a pending portal can switch modes, so the fall check below skips the
